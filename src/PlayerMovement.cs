@@ -143,8 +143,8 @@ public class PlayerMovement : MonoBehaviour
         inputManager = InputManager.Instance;
         cameraTransform = Camera.main.transform;
         // Children with these exact names must exist, or Find returns null and these lines throw.
-        cameraStartPos = transform.Find("CameraStartPosition").position;
-        cameraTargetPos = transform.Find("CameraTargetPosition").position;
+        cameraStartPos = transform.Find("CameraStartPosition").localPosition;
+        cameraTargetPos = transform.Find("CameraTargetPosition").localPosition;
         cameraPosition = transform.Find("CameraPosition");
 
         capsuleCollider = GetComponentInChildren<CapsuleCollider>();
