@@ -23,7 +23,8 @@ public static class Scene
         Engine.Reset();
         held.Clear();
         Box("Floor", Ground, new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40), 0);
-        Box("Ledge", Vault, new Vector3(0, 0.7f, 9), new Vector3(4, 1.4f, 2), 0);
+        Box("LedgeBase", 0, new Vector3(0, 0.5f, 9), new Vector3(4, 1, 2), 0);
+        Box("Ledge", Vault, new Vector3(0, 1.2f, 9), new Vector3(4, 0.4f, 2), 0);
         Box("Wall", Wall, new Vector3(1.5f, 2, 2), new Vector3(0.5f, 4, 6), 0);
         Box("Slope", Ground, new Vector3(-6, 0, 0), new Vector3(4, 1, 8), -20);
         Box("Ceiling", Ground, new Vector3(0, 1.7f, -6), new Vector3(4, 1, 4), 0);

@@ -45,7 +45,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode) =>
             velocityChange += mode == ForceMode.Impulse ? force : force * Time.deltaTime;
 
-        /// <summary>Applies gravity, the forces and drag, moves the body and pushes its capsule out of every box.</summary>
+        /// <summary>Applies gravity, the forces and drag, moves the body and pushes its capsule out of every box it overlaps.</summary>
         internal void Step(float dt)
         {
             velocity += velocityChange + (useGravity ? Physics.gravity * dt : default);
@@ -78,7 +78,8 @@ namespace UnityEngine
                 }
                 if (least > 0)
                 {
-                    Vector3 shift = box.transform.rotation * push, normal = shift.normalized;
+                    // As in Unity, a body is pushed out at no more than 10 m/s, a little each step.
+                    Vector3 shift = box.transform.rotation * push * Math.Min(1, 10 * dt / least), normal = shift.normalized;
                     transform.position += shift;
                     velocity -= normal * Math.Min(0, Vector3.Dot(velocity, normal));
                 }
