@@ -153,6 +153,7 @@ public class JobTests
         Scene.Run("80");
         Assert.True(Movement.isGrounded);
         Assert.Equal(2.4f, Position.y, 1);
+        Assert.Equal(8.84f, Position.z, 2);
         Assert.Equal(0, Scene.Roll(Cam), 1);
     }
 
