@@ -13,12 +13,14 @@ public class JobTests
     float Height => player.GetComponent<CapsuleCollider>().height;
     Transform Cam => Camera.main.transform;
 
+    static void Run(params string[] lines) => Array.ForEach(lines, line => Scene.Run(line));
+
     [Fact]
     public void StartSetsInputManagerAndLocksTheCursor()
     {
         typeof(InputManager).GetProperty("Instance").SetValue(null, null);
         Scene.Build();
-        Scene.Run("1");
+        Run("1");
         Assert.NotNull(InputManager.Instance);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.False(Cursor.visible);
@@ -27,19 +29,20 @@ public class JobTests
     [Fact]
     public void WalkForwardThenIdle()
     {
-        Scene.Run("30 w");
+        Run("50 w");
         Assert.Equal("walk", Movement.state);
         Assert.True(Position.z > 1);
-        Scene.Run("30");
+        Assert.InRange(Velocity.magnitude, 5.5f, 6f);
+        Run("30");
         Assert.Equal("idle", Movement.state);
     }
 
     [Fact]
     public void SprintIsFasterThanWalk()
     {
-        Scene.Run("20 w");
+        Run("20 w");
         float walk = Velocity.magnitude;
-        Scene.Run("20 w leftShift");
+        Run("20 w leftShift");
         Assert.Equal("sprint", Movement.state);
         Assert.True(Velocity.magnitude > walk + 1);
     }
@@ -47,12 +50,11 @@ public class JobTests
     [Fact]
     public void JumpRisesOnceAndLands()
     {
-        Scene.Run("1 space");
-        Scene.Run("10");
+        Run("1 space", "10");
         float rising = Velocity.y;
-        Scene.Run("2 space");
+        Run("2 space");
         Assert.True(Velocity.y < rising);
-        Scene.Run("80");
+        Run("80");
         Assert.True(Movement.isGrounded);
         Assert.Equal(1, Position.y, 1);
     }
@@ -61,13 +63,11 @@ public class JobTests
     public void CrouchMovesTheAnchorAndCapsuleAndBack()
     {
         Transform anchor = player.transform.Find("CameraPosition");
-        Scene.Run("1 c");
-        Scene.Run("20");
+        Run("1 c", "20");
         Assert.Equal("crouch", Movement.state);
         Assert.Equal(0.5f, Height);
         Assert.True(anchor.localPosition == player.transform.Find("CameraTargetPosition").localPosition);
-        Scene.Run("1 c");
-        Scene.Run("20");
+        Run("1 c", "20");
         Assert.Equal(2f, Height);
         Assert.True(anchor.localPosition == player.transform.Find("CameraStartPosition").localPosition);
     }
@@ -75,29 +75,25 @@ public class JobTests
     [Fact]
     public void CrouchIsRefusedWhileSprintingAndStandingUnderTheCeiling()
     {
-        Scene.Run("1 leftShift c");
-        Scene.Run("20");
+        Run("1 leftShift c", "20");
         Assert.Equal(2f, Height);
-        Scene.Run("1 c");
-        Scene.Run("100 s");
-        Scene.Run("1 c");
-        Scene.Run("20");
+        Run("1 c", "100 s", "1 c", "20");
         Assert.Equal(0.5f, Height);
     }
 
     [Fact]
     public void HeadBobWhileWalkingSettlesWhenStill()
     {
-        Scene.Run("20 w");
+        Run("20 w");
         Assert.InRange(Math.Abs(Cam.localPosition.y), 0.001f, 0.05f);
-        Scene.Run("1");
+        Run("1");
         Assert.Equal(0, Cam.localPosition.y);
     }
 
     [Fact]
     public void SlopeIsClimbedInStateOnSlope()
     {
-        Scene.Run("60 a");
+        Run("60 a");
         Assert.Equal("OnSlope", Movement.state);
         Assert.True(Position.y > 1.3f);
     }
@@ -105,8 +101,7 @@ public class JobTests
     [Fact]
     public void StateOnSlopeComesBeforeCrouch()
     {
-        Scene.Run("1 c");
-        Scene.Run("120 a");
+        Run("1 c", "120 a");
         Assert.Equal(0.5f, Height);
         Assert.Equal("OnSlope", Movement.state);
     }
@@ -114,43 +109,38 @@ public class JobTests
     [Fact]
     public void LookTurnsYawAndPitchWithinLimits()
     {
-        Scene.Run("3 delta=10,5");
+        Run("3 delta=10,5");
         Assert.Equal(30, Scene.Yaw(Cam), 1);
         Assert.Equal(30, Scene.Yaw(player.transform.Find("Orientation")), 1);
         Assert.Equal(-15, Scene.Pitch(Cam), 1);
-        Scene.Run("10 delta=0,-100");
+        Run("10 delta=0,-100");
         Assert.Equal(90, Scene.Pitch(Cam), 1);
     }
 
     [Fact]
     public void GamepadSwitchesSensitivityAndDrivesTheJobs()
     {
-        Scene.Run("gamepad");
-        Scene.Run("5 rightStick=10,0 leftStick=0,1");
+        Run("gamepad", "5 rightStick=10,0 leftStick=0,1");
         Assert.Equal(5, Scene.Yaw(Cam), 1);
         Assert.True(Position.z > 0.1f);
-        Scene.Run("1 buttonSouth");
-        Scene.Run("10");
+        Run("1 buttonSouth", "10");
         Assert.True(Position.y > 1.2f);
     }
 
     [Fact]
     public void CameraFollowsItsAnchor()
     {
-        Scene.Run("30 w");
+        Run("30 w");
         Assert.Equal(player.transform.Find("CameraPosition").position.z, Cam.position.z, 3);
     }
 
     [Fact]
     public void ClimbCarriesThePlayerOntoTheLedge()
     {
-        Scene.Run("100 w");
-        Scene.Run("1 delta=0,-5");
-        Scene.Run("1 space");
-        Scene.Run("40");
+        Run("100 w", "1 delta=0,-5", "1 space", "40");
         Assert.Equal("climbing", Movement.state);
         Assert.True(Scene.Roll(Cam) > 1);
-        Scene.Run("80");
+        Run("80");
         Assert.True(Movement.isGrounded);
         Assert.Equal(2.4f, Position.y, 1);
         Assert.Equal(8.84f, Position.z, 2);
@@ -161,26 +151,22 @@ public class JobTests
     public void NoClimbOutOfReachOrOffTheVaultLayer()
     {
         Climbing climbing = player.GetComponent<Climbing>();
-        Scene.Run("1 delta=0,-2");
-        Scene.Run("1 space");
+        Run("1 delta=0,-2", "1 space");
         Assert.False(climbing.isClimbing);
-        Scene.Run("1 delta=90,2");
-        Scene.Run("1 space");
+        Run("1 delta=90,2", "1 space");
         Assert.False(climbing.isClimbing);
     }
 
     [Fact]
     public void WallRunHoldsTheHeightAndRollsTheCamera()
     {
-        Scene.Run("15 d");
-        Scene.Run("1 space");
-        Scene.Run("20");
+        Run("15 d", "1 space", "20");
         Assert.Equal("wallRun", Movement.state);
         Assert.True(Scene.Roll(Cam) > 1);
         float height = Position.y;
-        Scene.Run("20");
+        Run("20");
         Assert.Equal(height, Position.y, 2);
-        Scene.Run("90 w");
+        Run("90 w");
         Assert.True(Movement.isGrounded);
         Assert.Equal(0, player.GetComponent<WallRun>().tilt);
     }
@@ -190,8 +176,7 @@ public class JobTests
     {
         TextWriter error = Console.Error, log = new StringWriter();
         Console.SetError(log);
-        Scene.Run("gamepad");
-        Scene.Run("1");
+        Run("gamepad", "1");
         Console.SetError(error);
         Assert.Contains("True", log.ToString());
         Assert.Contains("Gamepad detected: Gamepad", log.ToString());

@@ -65,7 +65,6 @@ public class GameObject
         transform = AddComponent<Transform>();
     }
 
-    /// <summary>Calls a script's Awake at once; its Start comes before its first frame.</summary>
     public T AddComponent<T>() where T : Component, new()
     {
         T component = new T { gameObject = this };
@@ -129,13 +128,12 @@ public class Transform : Component
     public Vector3 up => rotation * Vector3.up;
     public Transform Find(string name) => children.Find(child => child.gameObject.name == name);
 
+    /// <summary>The local position and rotation stay as they are.</summary>
     public void SetParent(Transform newParent)
     {
-        (Vector3 worldPosition, Quaternion worldRotation) = (position, rotation);
         parent?.children.Remove(this);
         parent = newParent;
         parent?.children.Add(this);
-        (position, rotation) = (worldPosition, worldRotation);
     }
 }
 

@@ -28,13 +28,9 @@ public class InputDevice
     protected InputDevice(string buttons, string sticks)
     {
         displayName = GetType().Name;
-        foreach (string name in buttons.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        foreach (string name in $"{buttons} {sticks}".Split(' ', StringSplitOptions.RemoveEmptyEntries))
         {
-            controls[name] = new ButtonControl();
-        }
-        foreach (string name in sticks.Split(' ', StringSplitOptions.RemoveEmptyEntries))
-        {
-            controls[name] = new Vector2Control();
+            controls[name] = sticks.Split(' ').Contains(name) ? new Vector2Control() : new ButtonControl();
         }
         InputSystem.devices.Add(this);
     }

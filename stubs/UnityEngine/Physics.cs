@@ -86,12 +86,8 @@ public static class Physics
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             for (int k = 0; k < 3; k++)
             {
+                // A ray along a face's plane divides by zero: infinities keep or drop the box as they should.
                 float half = box.size[k] / 2, t1 = (-half - start[k]) / way[k], t2 = (half - start[k]) / way[k];
-                if (way[k] == 0)
-                {
-                    far = Math.Abs(start[k]) > half ? -1 : far;
-                    continue;
-                }
                 if (Math.Min(t1, t2) > near)
                 {
                     (near, normal) = (Math.Min(t1, t2), default);
