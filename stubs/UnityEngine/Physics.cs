@@ -73,6 +73,8 @@ public class Rigidbody : Component
 
 public static class Physics
 {
+    static IEnumerable<BoxCollider> Boxes(int layerMask) => Engine.boxes.Where(box => (layerMask & 1 << box.gameObject.layer) != 0);
+
     public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = -1) => Raycast(origin, direction, out _, maxDistance, layerMask);
 
     /// <summary>The nearest box of the mask that the ray enters within maxDistance; one it starts inside is not hit.</summary>
@@ -80,7 +82,7 @@ public static class Physics
     {
         hitInfo = default;
         direction = direction.normalized;
-        foreach (BoxCollider box in Engine.boxes.Where(box => (layerMask & 1 << box.gameObject.layer) != 0))
+        foreach (BoxCollider box in Boxes(layerMask))
         {
             Vector3 start = box.ToLocal(origin), way = Quaternion.Inverse(box.transform.rotation) * direction, normal = default;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -104,13 +106,13 @@ public static class Physics
     }
 
     public static bool CheckSphere(Vector3 position, float radius, int layerMask) =>
-        Engine.boxes.Any(box =>
+        Boxes(layerMask).Any(box =>
         {
             Vector3 local = box.ToLocal(position), nearest = local;
             for (int k = 0; k < 3; k++)
             {
                 nearest[k] = Math.Clamp(local[k], -box.size[k] / 2, box.size[k] / 2);
             }
-            return (layerMask & 1 << box.gameObject.layer) != 0 && (local - nearest).magnitude <= radius;
+            return (local - nearest).magnitude <= radius;
         });
 }
