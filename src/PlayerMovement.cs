@@ -257,7 +257,6 @@ public class PlayerMovement : MonoBehaviour
 
     void Crouch()
     {
-        FootCrouch();
         Debug.Log(FootCrouch());
         // Toggling needs ground under the camera ray, no running animation, no slope and no sprint
         // input.
@@ -283,7 +282,6 @@ public class PlayerMovement : MonoBehaviour
         // the animation ends.
         float targetHeight = isCrouching ? standinghHeight : crouchHeight;
         float currentHeight = capsuleCollider.height;
-        Transform cameraPosition = transform.Find("CameraPosition");
         Vector3 ending = isCrouching ? cameraStartPos : cameraTargetPos;
 
         // This takes about timeToCrouch divided by frame time frames, roughly 15 for 0.25 s at 60
@@ -291,7 +289,7 @@ public class PlayerMovement : MonoBehaviour
         while (timeElapsed < timeToCrouch)
         {
             float time = timeElapsed / timeToCrouch;
-            capsuleCollider.height = Mathf.Lerp(currentHeight, targetHeight, timeElapsed / timeToCrouch);
+            capsuleCollider.height = Mathf.Lerp(currentHeight, targetHeight, time);
 
             if (isCrouching == false)
             {
