@@ -44,8 +44,7 @@ public class Climbing : MonoBehaviour
         while (elapsedTimeMove < lerpDuration)
         {
             float t = elapsedTimeMove / lerpDuration;
-            Vector3 currentPosition = Vector3.Lerp(startPosition, targetPosition, t);
-            transform.position = currentPosition;
+            transform.position = Vector3.Lerp(startPosition, targetPosition, t);
 
             elapsedTimeMove += Time.deltaTime;
             yield return null;
